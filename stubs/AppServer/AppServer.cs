@@ -34,7 +34,7 @@ namespace AppServer
         {
             if (usuario == null)
                 throw new FaultException("Sesion sin login: llame primero a ProgramLogin");
-            return usuario + "|" + String.Join("|", partes.Select(p => p is object[] ? String.Join(",", (object[])p) : Convert.ToString(p)));
+            return usuario + "|" + String.Join("|", partes.Select(p => p == null ? "null" : p is object[] ? String.Join(",", (object[])p) : Convert.ToString(p)));
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -61,7 +61,7 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             RecsOut = Count;
-            return Eco(ProviderName, Count, Options, "[" + CommandText + "]", Params.Length, Params);
+            return Eco(ProviderName, Count, Options, CommandText, Params.Length, Params);
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
