@@ -32,9 +32,8 @@ namespace KGnUprocBD{
             // Rebuilds the channel from the last values given to Set_Appserver; if Set_Appserver
             // was never called, both are null here.
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin reports failure with 1, so only that code raises here; a dropped
-            // connection or timeout during this re-login returns 0 and is not raised, and the
-            // retry that follows then runs on the new channel anyway.
+            // ProgramLogin reports any failure with 1, a dropped connection or timeout during this
+            // re-login included.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 // g_data_in holds whatever the last ProgramLogin call received, so a re-login
@@ -49,8 +48,10 @@ namespace KGnUprocBD{
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel without closing the previous one; each re-login through
-            // InicializaServer also passes through here.
+            // Aborts the channel it replaces; each re-login through InicializaServer also passes
+            // through here.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKGnUprocWCF>(valueA, valueB).Channel;
         }
 
@@ -59,9 +60,9 @@ namespace KGnUprocBD{
         }
 
         /// <summary>
-        /// A dropped connection or timeout triggers one re-login and one repeat of the call; a
-        /// failure on that repeat escapes as a raw .NET exception, not a COMException, and the
-        /// update may be sent twice.
+        /// A dropped connection triggers one re-login and one repeat of the call; a failure on
+        /// that repeat escapes as a raw .NET exception, not a COMException. A timeout logs in again
+        /// but is not repeated, since the server may already have applied the update.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -91,16 +92,11 @@ namespace KGnUprocBD{
                 else
                     return return_data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException exc)
             {
                 InicializaServer();
 
-                return_data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (return_data == null)
-                    return DBNull.Value;
-                else
-                    return return_data;
+                throw new COMException(exc.GetType().FullName + Message);
             }
             catch (Exception exc)
             {
@@ -381,17 +377,17 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // Connection failures and timeouts return 0 with the error text, not a
-                // COMException; p_data_out becomes the integer 0, not an array.
+                // Connection failures and timeouts return the failure code 1 with the error text,
+                // not a COMException; p_data_out becomes the integer 0, not an array.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exc)
             {
                 p_data_out = 0;
                 p_txtError = exc.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exc)
             {
@@ -603,16 +599,12 @@ namespace KGnUprocBD{
                 pDataOUT = auxOut;
                 return val;
             }
-            catch (TimeoutException)
+            catch (TimeoutException exc)
             {
                 InicializaServer();
 
-                auxIn = (object[])pDataIN;
-                int val = com.EjecutarSQL(auxIn, out auxOut, out pStError);
-
-                pDataOUT = auxOut;
-
-                return val;
+                // Not repeated: the statement may already have run on the server.
+                throw new COMException(exc.GetType().FullName + "  " + Message);
             }
             catch (Exception exc)
             {
@@ -621,8 +613,8 @@ namespace KGnUprocBD{
         }
 
         /// <summary>
-        /// A faulted channel throws on Close, so it is aborted instead; only the current channel is
-        /// released, not those replaced by re-login.
+        /// A faulted channel throws on Close, so it is aborted instead; Set_Appserver already
+        /// aborted those replaced by re-login.
         /// </summary>
         public void Dispose()
         {

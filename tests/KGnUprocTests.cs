@@ -69,7 +69,7 @@ namespace KGnUprocBD.Tests
             Assert.Equal("Usuario no indicado", error);
 
             host.Close();
-            Assert.Equal(0, Login("ana", out datos, out error));
+            Assert.Equal(1, Login("ana", out datos, out error));
             Assert.Equal(0, datos);
             Assert.False(String.IsNullOrEmpty(error));
         }
@@ -194,14 +194,21 @@ namespace KGnUprocBD.Tests
 
             ReiniciarHost();
             Assert.Equal("ana|CLIENTES|5|0||1|", appServer.AS_GetRecords("CLIENTES", 5, out cantidad, 0, null, ref parametros, ref propietario));
+
+            // Under Mono the first call after a restart times out: the update and the statement
+            // are not sent again, but the next call runs on the new login.
             ReiniciarHost();
+            COMException exc = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("CLIENTES", "delta", 0, out cantidad, ref propietario));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", exc.Message);
             Assert.Equal("ana|CLIENTES|delta|0", appServer.AS_ApplyUpdates("CLIENTES", "delta", 0, out cantidad, ref propietario));
             ReiniciarHost();
+            exc = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new Object[] { "SELECT 1" }, out salida, out error));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", exc.Message);
             Assert.Equal(1, servidor.EjecutarSQL(new Object[] { "SELECT 1" }, out salida, out error));
             Assert.Equal(new Object[] { "ana|SELECT 1" }, salida);
 
             ReiniciarHost();
-            COMException exc = Assert.Throws<COMException>(() => servidor.Generic(DBNull.Value, out salida));
+            exc = Assert.Throws<COMException>(() => servidor.Generic(DBNull.Value, out salida));
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", exc.Message);
         }
 
