@@ -10,7 +10,7 @@ namespace KGnUprocBD
     [ComVisible(true), GuidAttribute("23F624CC-41C7-4E56-AA34-9992476E9CF6")]
     public interface IKGnUproc
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStDireccion, String pStRuta);
         /// <summary>
         /// ProgramLogin returns 1 on failure, and the error text goes to p_txtError.
         /// </summary>

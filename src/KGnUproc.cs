@@ -17,8 +17,8 @@ namespace KGnUprocBD{
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_direccion;
+        private String g_ruta;
         /// <summary>
         /// COM clients see this text on timeouts and on some dropped connections, appended after
         /// the exception type name.
@@ -31,7 +31,7 @@ namespace KGnUprocBD{
         {
             // Rebuilds the channel from the last values given to Set_Appserver; if Set_Appserver
             // was never called, both are null here.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_ruta);
             // ProgramLogin reports any failure with 1, a dropped connection or timeout during this
             // re-login included.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -43,16 +43,16 @@ namespace KGnUprocBD{
             }
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStDireccion, String pStRuta)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_direccion = pStDireccion;
+            g_ruta = pStRuta;
 
             // Aborts the channel it replaces; each re-login through InicializaServer also passes
             // through here.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKGnUprocWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnUprocWCF>(pStDireccion, pStRuta).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
