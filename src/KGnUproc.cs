@@ -23,7 +23,7 @@ namespace KGnUprocBD{
         /// COM clients see this text on timeouts and on some dropped connections, appended after
         /// the exception type name.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KGnUproc() { }
 
@@ -96,7 +96,7 @@ namespace KGnUprocBD{
             {
                 InicializaServer();
 
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -239,7 +239,7 @@ namespace KGnUprocBD{
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -265,7 +265,7 @@ namespace KGnUprocBD{
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -291,7 +291,7 @@ namespace KGnUprocBD{
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -317,7 +317,7 @@ namespace KGnUprocBD{
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -345,7 +345,7 @@ namespace KGnUprocBD{
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -427,11 +427,11 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + Message);
+                throw new COMException(exc.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -451,11 +451,11 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + "  " + Message);
+                throw new COMException(exc.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -475,11 +475,11 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + "  " + Message);
+                throw new COMException(exc.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -504,11 +504,11 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + "  " + Message);
+                throw new COMException(exc.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -532,11 +532,11 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + "  " + Message);
+                throw new COMException(exc.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -558,11 +558,11 @@ namespace KGnUprocBD{
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException exc)
             {
-                throw new COMException(exc.GetType().FullName + "  " + Message);
+                throw new COMException(exc.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exc)
             {
@@ -604,7 +604,7 @@ namespace KGnUprocBD{
                 InicializaServer();
 
                 // Not repeated: the statement may already have run on the server.
-                throw new COMException(exc.GetType().FullName + "  " + Message);
+                throw new COMException(exc.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exc)
             {
