@@ -211,15 +211,13 @@ namespace KGnUprocBD{
             System.Object[] auxData;
             if (!(Data is System.DBNull))
             {
-                auxData = (System. Object[]) Data;
+                auxData = (System.Object[])Data;
             }
             else
             {
                 auxData = new System.Object[1];
                 auxData[0] = "";
             }
-
-            Object return_data;
 
             try
             {
@@ -233,9 +231,7 @@ namespace KGnUprocBD{
             {
                 InicializaServer();
 
-                return_data = com.AS_DataRequest(ProviderName, auxData);
-
-                return return_data;
+                return com.AS_DataRequest(ProviderName, auxData);
             }
             catch (TimeoutException exc)
             {
@@ -309,7 +305,7 @@ namespace KGnUprocBD{
             {
                 throw new COMException(fexc.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
 
@@ -416,7 +412,7 @@ namespace KGnUprocBD{
 
             try
             {
-                int val = com.Generic((System.Object[])auxIn, out auxOut);                
+                int val = com.Generic(auxIn, out auxOut);                
                 
                 pDataOUT = auxOut;
                 return val;
@@ -522,9 +518,7 @@ namespace KGnUprocBD{
             {
                 Object[] auxIn = (object[])pDataIN;
 
-                int val = com.GenerarRMT(auxIn);
-                
-                return val;
+                return com.GenerarRMT(auxIn);
             }
             catch (System.ServiceModel.FaultException fexc)
             {
