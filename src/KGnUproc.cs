@@ -400,8 +400,8 @@ namespace KGnUprocBD{
             Object[] auxIn;
             Object[] auxOut;
 
-            // Unlike the AS_ calls, the methods from here on do not log in again, and the COM
-            // caller sees the type name plus the session-expired text.
+            // Unlike the AS_ calls and EjecutarSQL, the methods from here on do not log in again,
+            // and the COM caller sees the type name plus the session-expired text.
             if (pDataIN is System.DBNull)
             {
                 auxIn = new Object[1];
